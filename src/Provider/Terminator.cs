@@ -1,0 +1,10 @@
+namespace CaoProv.DORVATIX.VISACOM
+{
+    public enum TerminatorType
+    {
+        CRLF = 0,
+        LF,
+        EOI,
+        CR,
+    }
+}
