@@ -13,25 +13,13 @@ namespace CaoProv.DORVATIX.VISACOM.Tests
         [InlineData("Conn=COM:1", "Conn=COM:1:19200:n:8:1:1")]
         [InlineData("COM=5:9600", "Conn=COM:5:9600:n:8:1:1")]
         [InlineData("Port=7", "Conn=COM:7:19200:n:8:1:1")]
-        public void ComFormsGiveTheSerialSettings(string option, string expected)
-        {
-            Assert.Equal(expected, ConnOptParserEx.ConnOptParserEx.GetConnectOption(option).ToString());
-        }
-
-        [Theory]
         [InlineData("Conn=tcp:127.0.0.2:6000:127.0.0.1:7000", "Conn=TCP:127.0.0.2:6000:127.0.0.1:7000")]
         [InlineData("Conn=udp:127.0.0.2", "Conn=UDP:127.0.0.2:5001:255.255.255.255:0")]
         [InlineData("Server=127.0.0.2, Port=6000, MyIP=127.0.0.1, MyPort=7000, UDP=true", "Conn=UDP:127.0.0.2:6000:127.0.0.1:7000")]
         [InlineData("Server=127.0.0.2, UDP=False", "Conn=TCP:127.0.0.2:5001:255.255.255.255:0")]
-        public void EthernetFormsGiveTheAddressesAndPorts(string option, string expected)
-        {
-            Assert.Equal(expected, ConnOptParserEx.ConnOptParserEx.GetConnectOption(option).ToString());
-        }
-
-        [Theory]
         [InlineData("Conn=usb:ABC123:PIA4850", "Conn=USB:ABC123:PIA4850")]
         [InlineData("USB=ABC123", "Conn=USB:ABC123:")]
-        public void UsbFormsGiveTheSerialAndModel(string option, string expected)
+        public void EachFormGivesItsSettings(string option, string expected)
         {
             Assert.Equal(expected, ConnOptParserEx.ConnOptParserEx.GetConnectOption(option).ToString());
         }
