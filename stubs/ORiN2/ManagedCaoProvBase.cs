@@ -95,12 +95,11 @@ namespace ORiN2.ManagedCaoProvBase
 
         protected static void RegasmRegisterLocalServer(Type type, string progId, string description)
         {
-            string clsid = type.GUID.ToString("B").ToUpper();
             using (RegistryKey key = Registry.ClassesRoot.CreateSubKey(progId + @"\CLSID"))
             {
-                key.SetValue("", clsid);
+                key.SetValue("", ClsidOf(type));
             }
-            using (RegistryKey key = Registry.ClassesRoot.CreateSubKey(@"CLSID\" + clsid))
+            using (RegistryKey key = Registry.ClassesRoot.CreateSubKey(@"CLSID\" + ClsidOf(type)))
             using (RegistryKey progIdKey = key.CreateSubKey("ProgID"))
             {
                 key.SetValue("", description);
@@ -111,7 +110,13 @@ namespace ORiN2.ManagedCaoProvBase
         protected static void RegasmUnregisterLocalServer(Type type)
         {
             Registry.ClassesRoot.DeleteSubKeyTree(Marshal.GenerateProgIdForType(type), false);
-            Registry.ClassesRoot.DeleteSubKeyTree(@"CLSID\" + type.GUID.ToString("B").ToUpper(), false);
+            Registry.ClassesRoot.DeleteSubKeyTree(@"CLSID\" + ClsidOf(type), false);
+        }
+
+        // The GUID in braces under which register and unregister find the class's key.
+        private static string ClsidOf(Type type)
+        {
+            return type.GUID.ToString("B").ToUpper();
         }
     }
 
