@@ -111,9 +111,15 @@ namespace CaoProv.DORVATIX.VISACOM
 
             string ret = null;
             m_visaSession.LockRsrc(AccessMode.SHARED_LOCK, 2000, "");
-            m_visaSession.WriteString(command + Terminator);
-            if (isRead)  ret = m_visaSession.ReadString(512);
-            m_visaSession.UnlockRsrc();
+            try
+            {
+                m_visaSession.WriteString(command + Terminator);
+                if (isRead)  ret = m_visaSession.ReadString(512);
+            }
+            finally
+            {
+                m_visaSession.UnlockRsrc();
+            }
 
             return ret;
         }

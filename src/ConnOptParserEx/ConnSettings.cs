@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO.Ports;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
@@ -402,7 +403,7 @@ namespace ConnOptParserEx
                 if (!string.IsNullOrEmpty(bufStr))
                 {
                     double fval;
-                    if (!double.TryParse(bufStr, out fval)) { throw new AggregateException(); }
+                    if (!double.TryParse(bufStr, NumberStyles.Float, CultureInfo.InvariantCulture, out fval)) { throw new AggregateException(); }
                     if (fval == 1.0) { retParam.StopBits = StopBits.One; }
                     else if (fval == 1.5) { retParam.StopBits = StopBits.OnePointFive; }
                     else if (fval == 2.0) { retParam.StopBits = StopBits.Two; }

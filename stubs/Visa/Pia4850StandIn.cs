@@ -1,6 +1,7 @@
 // Stand-in for the DORVATIX PIA4850 power-supply controller, which is not to be had here.
 // It keeps what reached it for the life of the process: each line, and each NAME value setting,
-// and answers NAME? with the stored value (0 where none is stored) and *IDN? with its identity.
+// and answers NAME? with the stored value (0 where none is stored) and *IDN? with its identity,
+// while Answering, which a test may clear to have it answer nothing.
 using System;
 using System.Collections.Generic;
 
@@ -15,11 +16,14 @@ namespace Ivi.Visa.Interop
         {
             this.ResourceName = resourceName;
             this.Lines = new List<string>();
+            this.Answering = true;
         }
 
         public string ResourceName { get; private set; }
 
         public List<string> Lines { get; private set; }
+
+        public bool Answering { get; set; }
 
         public VisaSessionStandIn Session { get; internal set; }
 
@@ -42,6 +46,10 @@ namespace Ivi.Visa.Interop
         {
             Console.Error.WriteLine("{0} <- {1}", this.ResourceName, line);
             this.Lines.Add(line);
+            if (!this.Answering)
+            {
+                return null;
+            }
             if (line == "*IDN?")
             {
                 return string.Format("DORVATIX,PIA4850,{0},1.00", this.ResourceName);

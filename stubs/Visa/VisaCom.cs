@@ -40,6 +40,7 @@ namespace Ivi.Visa.Interop
         }
 
         public bool IsClosed { get; private set; }
+        public bool IsLocked { get; private set; }
         public bool SendEndEnabled { get; set; }
         public byte TerminationCharacter { get; set; }
         public bool TerminationCharacterEnabled { get; set; }
@@ -51,11 +52,13 @@ namespace Ivi.Visa.Interop
 
         public string LockRsrc(AccessMode type, int lockTimeout, string requestedKey)
         {
+            this.IsLocked = true;
             return requestedKey;
         }
 
         public void UnlockRsrc()
         {
+            this.IsLocked = false;
         }
 
         public void Close()

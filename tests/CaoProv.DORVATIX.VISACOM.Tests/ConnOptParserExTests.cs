@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Xunit;
 
 namespace CaoProv.DORVATIX.VISACOM.Tests
@@ -22,6 +23,21 @@ namespace CaoProv.DORVATIX.VISACOM.Tests
         public void EachFormGivesItsSettings(string option, string expected)
         {
             Assert.Equal(expected, ConnOptParserEx.ConnOptParserEx.GetConnectOption(option).ToString());
+        }
+
+        [Fact]
+        public void StopBitsReadTheSameWhereTheCultureUsesADecimalComma()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                Assert.Equal("Conn=COM:2:38400:e:7:1.5:2", ConnOptParserEx.ConnOptParserEx.GetConnectOption("Conn=com:2:38400:e:7:1.5:2").ToString());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Theory]

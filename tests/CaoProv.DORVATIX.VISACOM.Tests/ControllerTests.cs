@@ -1,6 +1,7 @@
 using Ivi.Visa.Interop;
 using System;
 using System.Linq;
+using System.Runtime.InteropServices;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -101,6 +102,17 @@ namespace CaoProv.DORVATIX.VISACOM.Tests
             Assert.Equal("0", controller.AddVariable("@VSET", "").Value);
             Assert.Equal(new[] { "DORVATIX", "PIA4850", "ASRL6::INSTR", "1.00" }, controller.AddVariable("@IDN", "").Value);
             Assert.Equal(new[] { "VSET?", "*IDN?" }, device.Lines.Skip(2));
+        }
+
+        [Fact]
+        public void AReadThatGetsNoAnswerFailsAndReleasesTheLock()
+        {
+            Pia4850StandIn device;
+            CaoManagedProvController controller = Connect("Conn=com:8", out device, "ASRL8::INSTR");
+            device.Answering = false;
+
+            Assert.Throws<COMException>(() => controller.AddVariable("@VSET", "").Value);
+            Assert.False(device.Session.IsLocked);
         }
 
         [Fact]
