@@ -107,7 +107,7 @@ namespace CaoProv.DORVATIX.VISACOM
 
         public string Execute(bool isRead, string command, object param = null)
         {
-            if (param != null) command = command + " " + param.ToString();
+            if (param != null) command = command + " " + Convert.ToString(param, System.Globalization.CultureInfo.InvariantCulture);
 
             string ret = null;
             m_visaSession.LockRsrc(AccessMode.SHARED_LOCK, 2000, "");

@@ -1,5 +1,6 @@
 using Ivi.Visa.Interop;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Xunit;
@@ -126,6 +127,25 @@ namespace CaoProv.DORVATIX.VISACOM.Tests
 
             Assert.Equal(new[] { "VSET 12.5", "FUNMASK #H1F" }, device.Lines.Skip(2));
             Assert.Equal("12.5", controller.AddVariable("@VSET", "").Value);
+        }
+
+        [Fact]
+        public void WritesSendADecimalPointWhereTheCultureUsesADecimalComma()
+        {
+            Pia4850StandIn device;
+            CaoManagedProvController controller = Connect("Conn=com:9", out device, "ASRL9::INSTR");
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                controller.AddVariable("@ISET", "").Value = 2.5;
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+
+            Assert.Equal(new[] { "ISET 2.5" }, device.Lines.Skip(2));
         }
 
         [Fact]
