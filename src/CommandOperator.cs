@@ -1,20 +1,15 @@
 using System;
-// ADD_USING-BEGIN
 using ConnOptParserEx;
 using System.Runtime.InteropServices;
 
 using Ivi.Visa.Interop;
-// ADD_USING-END
 
 namespace CaoProv.DORVATIX.VISACOM
 {
     // 注意！：本クラスで使用、処理するリソースマネージャオブジェクトは
     // インスタンスが毎回異なることを想定する（シングルトンにできない）
     //
-    // INSERT_CODE-BEGIN
     public class CommandOperator : IDisposable
-    // INSERT_CODE-END
-
     {
         private IResourceManager3 m_rscManager;
         private IMessage m_visaSession;
@@ -64,7 +59,7 @@ namespace CaoProv.DORVATIX.VISACOM
         //---------------------------------------
         // 計測器、ディスパッチャへの接続処理
         //---------------------------------------
-        public void Connect(string resourceName, ParamConn conn, int timeout, int responseTerminator = 1)
+        public void Connect(string resourceName, ParamConn conn, int timeout, int responseTerminator = Constants.ControllerConst.DEFAULT_TERMINATOR)
         {
             // 接続オプションの作成
             string opt = string.Format(@"Timeout = {0}", timeout);
@@ -114,7 +109,7 @@ namespace CaoProv.DORVATIX.VISACOM
             try
             {
                 m_visaSession.WriteString(command + Terminator);
-                if (isRead)  ret = m_visaSession.ReadString(512);
+                if (isRead)  ret = m_visaSession.ReadString(Constants.ControllerConst.BUFFER_SIZE);
             }
             finally
             {
