@@ -75,12 +75,12 @@ namespace CaoProv.DORVATIX.VISACOM
             if (conn.Type == ConnType.COM)
             {
                 ParamConnCom paramCom = conn as ParamConnCom;
-                ISerial comnsn = (ISerial)m_visaSession;
-                comnsn.BaudRate = paramCom.BaudRate;
-                comnsn.DataBits = 8; 
-                comnsn.StopBits = SerialStopBits.ASRL_STOP_ONE; // 1stop
-                comnsn.Parity = SerialParity.ASRL_PAR_NONE;  // no parity
-                comnsn.FlowControl = SerialFlowControl.ASRL_FLOW_XON_XOFF; // 流量制御(XON/XOFOF)
+                ISerial serial = (ISerial)m_visaSession;
+                serial.BaudRate = paramCom.BaudRate;
+                serial.DataBits = 8; 
+                serial.StopBits = SerialStopBits.ASRL_STOP_ONE; // 1stop
+                serial.Parity = SerialParity.ASRL_PAR_NONE;  // no parity
+                serial.FlowControl = SerialFlowControl.ASRL_FLOW_XON_XOFF; // 流量制御(XON/XOFOF)
             }
 
         }
