@@ -27,7 +27,7 @@ namespace ConnOptParserEx
 
         private static readonly uint PARAM_COM_STOPBIT = 0x00000010;
 
-        private static readonly uint PARAM_COM_FLAW = 0x00000020;
+        private static readonly uint PARAM_COM_FLOW = 0x00000020;
 
         private static readonly uint PARAM_ETH_MASK = 0x0000ff00;
 
@@ -67,7 +67,7 @@ namespace ConnOptParserEx
 
         private static readonly string STR_REGEX_ETH = string.Format(
                  @"^(?<Type>{0}|{1}|{2}):" +
-                 @"(?<DstAddr>{3})(:(?<DstPort>{4})(:(?<SrcAddr>{3})(:(?<SrdPort>{4}))?)?)?$",
+                 @"(?<DstAddr>{3})(:(?<DstPort>{4})(:(?<SrcAddr>{3})(:(?<SrcPort>{4}))?)?)?$",
                  LSTR_ETH, LSTR_TCP, LSTR_UDP, STR_REGEX_IP, STR_REGEX_NUM
                  );
 
@@ -263,9 +263,9 @@ namespace ConnOptParserEx
             return retParam;
         }
 
-        public static ParamConn GetConnectOption(string bstrSorce, ParamConn defParam = null)
+        public static ParamConn GetConnectOption(string bstrSource, ParamConn defParam = null)
         {
-            OptionStringParser parser = new OptionStringParser(bstrSorce);
+            OptionStringParser parser = new OptionStringParser(bstrSource);
             return GetConnectOption(parser, defParam);
         }
 
@@ -333,7 +333,7 @@ namespace ConnOptParserEx
                     flag |= PARAM_ETH_SRCIP;
                 }
                 // 省略の自ポート処理
-                bufStr = match.Groups["SrdPort"].Value;
+                bufStr = match.Groups["SrcPort"].Value;
                 if (!string.IsNullOrEmpty(bufStr))
                 {
                     int val;
@@ -418,7 +418,7 @@ namespace ConnOptParserEx
                     if (!int.TryParse(bufStr, out val)) { throw new AggregateException(); }
                     retParam.Flow = (Handshake)val;
                     // 旧式Flag処理
-                    flag |= PARAM_COM_FLAW;
+                    flag |= PARAM_COM_FLOW;
                 }
                 return retParam;
             }
