@@ -1,3 +1,4 @@
+using CaoProv.DORVATIX.VISACOM.Constants;
 using ORiN2.ManagedCaoProvBase;
 using System;
 using System.Runtime.InteropServices;
@@ -77,7 +78,7 @@ namespace CaoProv.DORVATIX.VISACOM
                 {
                     value = GetUserVariableValue();
                 }
-                return ORiN2.ManagedCaoProvBase.ManagedCaoProvUtility.ConvertDecimalToCy(value);
+                return ManagedCaoProvUtility.ConvertDecimalToCy(value);
             }
             set
             {
@@ -148,45 +149,42 @@ namespace CaoProv.DORVATIX.VISACOM
             {
                 case ParentObjectType.Controller:
                     {
-                        CaoManagedProvController parent = (this.Parent as CaoManagedProvController);
+                        CaoManagedProvController parent = this.Parent as CaoManagedProvController;
                         switch (name)
                         {
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.MAKER_NAME:
+                            case SystemVariableConst.MAKER_NAME:
                                 ret = "DORVATIX";
                                 break;
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.VERSION:
-                                {
-                                    System.Reflection.Assembly myAssembly = System.Reflection.Assembly.GetExecutingAssembly();
-                                    ret = myAssembly.GetName().Version.ToString();
-                                }
+                            case SystemVariableConst.VERSION:
+                                ret = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
                                 break;
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.IOUT:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.ISET:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.NODE:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.ERR:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.FAU:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.FUNMASK:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.HEAD:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.OCSET:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.OVSET:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.STS:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.UNMASK:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.VOUT:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.VSET:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.IDN:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.STB:
+                            case SystemVariableConst.IOUT:
+                            case SystemVariableConst.ISET:
+                            case SystemVariableConst.NODE:
+                            case SystemVariableConst.ERR:
+                            case SystemVariableConst.FAU:
+                            case SystemVariableConst.FUNMASK:
+                            case SystemVariableConst.HEAD:
+                            case SystemVariableConst.OCSET:
+                            case SystemVariableConst.OVSET:
+                            case SystemVariableConst.STS:
+                            case SystemVariableConst.UNMASK:
+                            case SystemVariableConst.VOUT:
+                            case SystemVariableConst.VSET:
+                            case SystemVariableConst.IDN:
+                            case SystemVariableConst.STB:
                                 {
                                     //コマンド文字列から「@」文字を削除
                                     // コマンド文字列に「?」を付加する
                                     string query_cmd = string.Format("{0}?", name.TrimStart('@'));
                                     //IDN, STBは「*」を付加する
-                                    if (CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.IDN == name || CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.STB == name)
+                                    if (SystemVariableConst.IDN == name || SystemVariableConst.STB == name)
                                     {
                                         query_cmd = query_cmd.Insert(0, "*");
                                     }
 
                                     string response = parent.CmdOperator.ExecuteGetCommand(query_cmd, null);
-                                    if (CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.IDN == name)
+                                    if (SystemVariableConst.IDN == name)
                                     {
                                         if (string.IsNullOrWhiteSpace(response))
                                         {
@@ -280,26 +278,26 @@ namespace CaoProv.DORVATIX.VISACOM
             {
                 case ParentObjectType.Controller:
                     {
-                        CaoManagedProvController parent = (this.Parent as CaoManagedProvController);
+                        CaoManagedProvController parent = this.Parent as CaoManagedProvController;
                         switch (name)
                         {
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.ISET:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.NODE:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.FUNMASK:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.HEAD:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.LOCK:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.OCSET:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.OUT:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.OVSET:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.UNMASK:
-                            case CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.VSET:
+                            case SystemVariableConst.ISET:
+                            case SystemVariableConst.NODE:
+                            case SystemVariableConst.FUNMASK:
+                            case SystemVariableConst.HEAD:
+                            case SystemVariableConst.LOCK:
+                            case SystemVariableConst.OCSET:
+                            case SystemVariableConst.OUT:
+                            case SystemVariableConst.OVSET:
+                            case SystemVariableConst.UNMASK:
+                            case SystemVariableConst.VSET:
                                 {
                                     // コマンド文字列から@を削除する
-                                    string cmd = string.Format("{0}", name.TrimStart('@'));
+                                    string cmd = name.TrimStart('@');
 
                                     // 16進数の場合は、型変換する
-                                    if (CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.FUNMASK == name ||
-                                        CaoProv.DORVATIX.VISACOM.Constants.SystemVariableConst.UNMASK == name)
+                                    if (SystemVariableConst.FUNMASK == name ||
+                                        SystemVariableConst.UNMASK == name)
                                     {
                                         if (value != null && value.ToString().ToUpper().EndsWith("H"))
                                         {
