@@ -80,7 +80,7 @@ namespace CaoProv.DORVATIX.VISACOM
                 serial.DataBits = 8; 
                 serial.StopBits = SerialStopBits.ASRL_STOP_ONE; // 1stop
                 serial.Parity = SerialParity.ASRL_PAR_NONE;  // no parity
-                serial.FlowControl = SerialFlowControl.ASRL_FLOW_XON_XOFF; // 流量制御(XON/XOFOF)
+                serial.FlowControl = SerialFlowControl.ASRL_FLOW_XON_XOFF; // 流量制御(XON/XOFF)
             }
 
         }

@@ -47,7 +47,7 @@ namespace ConnOptParserEx
 
         #endregion
 
-        #region HRESULT信（クラス独自定義）
+        #region HRESULT値（クラス独自定義）
 
         private static readonly int HRES_NONE_OPTION = -2147481337;
 
